@@ -114,6 +114,97 @@ public partial class BuildLabyrinth : MonoBehaviour {
 		
 	}
 
+	public virtual bool isCharWalkable(char c){
+		return c!="#"[0];
+	}
+	
+	/// <summary>
+	/// Builds the maze from its string: a wall on every '#', and on every way cell the ground, a pellet
+	/// (a power pellet on a dead end) and, where waypointCheck allows, a waypoint linked to its
+	/// neighbours. Line iz lies at -iz*wallWidth, so a later line is further south.
+	/// </summary>
+	public virtual void buildLaby(string labyrinth){
+		string[] lines=labyrinth.Trim("\n"[0]).Split("\n"[0]);
+		char[,] spaces=new char[lines[0].Length,lines.Length];
+		for(int iz=0;iz<lines.Length;iz++){
+			for(int ix=0;ix<lines[0].Length;ix++){
+				spaces[ix,iz]=lines[iz][ix];
+			}
+		}
+		pelletCount=0;
+		int powerPelletCount=0;
+		for(int iz=0;iz<lines.Length;iz++){
+			for(int ix=0;ix<lines[0].Length;ix++){
+				Vector3 position=labyrinthOffset+new Vector3(ix*wallWidth,0,-iz*wallWidth);
+				if(!isCharWalkable(spaces[ix,iz])){
+					place(wall,position,enviromentParentObject);
+					continue;
+				}
+				place(ground,position-new Vector3(0,wallWidth,0),enviromentParentObject);
+				if(powerPelletCheck(ix,iz,spaces)){
+					place(powerPellet,position,enviromentParentObject);
+					powerPelletCount++;
+				}else{
+					place(pellet,position,enviromentParentObject);
+				}
+				pelletCount++;
+				if(waypointCheck(ix,iz,spaces))place(wayPoint,position,wayPointsParentObject);
+			}
+		}
+		Transform waypoints=wayPointsParentObject.transform;
+		for(int i=0;i<waypoints.GetChildCount();i++){
+			((Waypoint_SendMessage)waypoints.GetChild(i).GetComponent("Waypoint_SendMessage")).addAllWPs(waypoints.GetChildCount());
+		}
+		// The counts of this game; every power pellet adds itself to powerPelletsLeft in its Start.
+		Pellet.pelletCountThisGame=pelletCount;
+		Pellet.pelletsLeft=pelletCount;
+		PowerPellet.powerPelletCountThisGame=powerPelletCount;
+		PowerPellet.powerPelletsLeft=0;
+	}
+	
+	GameObject place(GameObject prefab, Vector3 position, GameObject parent){
+		GameObject placed=(GameObject)Instantiate(prefab,position,prefab.transform.rotation);
+		placed.transform.parent=parent.transform;
+		return placed;
+	}
+	
+	/// <summary>
+	/// The ghost starts on a waypoint that the pacman is not on; with game options it plays the rule
+	/// set of their difficulty, else the one of its prefab.
+	/// </summary>
+	public virtual void spawnGhost(){
+		Transform start=randomWaypoint(instantiatedPacman);
+		instantiatedGhost=(GameObject)Instantiate(ghost,start.position,ghost.transform.rotation);
+		GameObject gameOptions=GameObject.Find("GameOptions");
+		if(gameOptions!=null){
+			MyGameOptions options=(MyGameOptions)gameOptions.GetComponent("MyGameOptions");
+			LookRotation_TowardsTarget ai=(LookRotation_TowardsTarget)instantiatedGhost.GetComponent("LookRotation_TowardsTarget");
+			if(options.difficulty==0)ai.ruleSet=options.ruleSet_Easy;
+			if(options.difficulty==1)ai.ruleSet=options.ruleSet_Experiment1;
+			if(options.difficulty==2)ai.ruleSet=options.ruleSet_Experiment2;
+		}
+	}
+	
+	/// <summary>
+	/// With game options a person plays (pacman_player), else the computer (pacman); it starts on a
+	/// waypoint that the ghost is not on.
+	/// </summary>
+	public virtual void spawnPlayer(){
+		GameObject player=pacman;
+		if(GameObject.Find("GameOptions")!=null)player=pacman_player;
+		Transform start=randomWaypoint(instantiatedGhost);
+		instantiatedPacman=(GameObject)Instantiate(player,start.position,player.transform.rotation);
+	}
+	
+	Transform randomWaypoint(GameObject other){
+		Transform waypoints=wayPointsParentObject.transform;
+		Transform waypoint;
+		do{
+			waypoint=waypoints.GetChild(UnityEngine.Random.Range(0,waypoints.GetChildCount()));
+		}while(other!=null && LookRotation_TowardsTarget.isInsideWaypointBounds(other.transform.position)==waypoint);
+		return waypoint;
+	}
+	
 	/// <summary>
 	/// Counts the sides of a walkable cell that are wall or maze border; three or more means a dead
 	/// end, which is where a power pellet may go.

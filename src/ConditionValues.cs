@@ -6,6 +6,15 @@ using RangeAttribute = UnityEngine.RangeAttribute;
 [System.Serializable]
 public class ConditionValues  {
 	
+	// The condition codes, as isMet and keepBounds read them.
+	public const int TimeLeftCond=0;
+	public const int distPelletsOnWay=1;
+	public const int distTargetPelletBonus=2;
+	public const int isVisible=3;
+	public const int isPower=4;
+	public const int normalizedDistFromTarget=5;
+	public const int hasHit=6;
+	public const int canHit=7;
 	
 	[System.Serializable]
 	[XmlInclude(typeof(Bool))][XmlInclude(typeof(MinMax))]

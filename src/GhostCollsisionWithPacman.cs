@@ -18,6 +18,11 @@ public partial class GhostCollsisionWithPacman : MonoBehaviour {
 	void Update () {
 	
 	}
+	public void colorChangeOnPowerPellet(bool power){
+		Renderer ghostRenderer=(Renderer)GetComponent(typeof(Renderer));
+		if(power)ghostRenderer.material=vulnerableColor;
+		else ghostRenderer.material=normalColor;
+	}
 	void OnTriggerStay(Collider other){
 		if(other.gameObject.tag=="Player"){
 			//if ghost hit pacman

@@ -48,9 +48,9 @@ public class MenuCursor : MonoBehaviour {
 			currentlyHighlighted = null;
 			textHighlighting = null;
 		}
-		// With timeExpired as a fraction, this test passes only after timeToActivateAction squared
-		// seconds: 3 gives 9 seconds.
-		if ( textMesh != null && timeExpired >= timeToActivateAction ) {
+		// timeExpired is a fraction, so the action runs once it is full: after timeToActivateAction
+		// seconds.
+		if ( textMesh != null && timeExpired >= 1 ) {
 			currentlyHighlighted.SendMessage("menuAction");
 			timeExpired = 0;
 		}
