@@ -37,12 +37,12 @@ public static class Scenes {
 		var view = Make("Camera", null);
 		view.AddComponent<LookRotation_Mouse>();
 		view.AddComponent<MenuCursor>();
-		Label("Start", new Vector3(0, 0, 10)).AddComponent<MenuActionLoadScene>().sceneName = Game;
-		Label("Difficulty: 0", new Vector3(10, 0, 10)).AddComponent<MenuActionDifficulty>();
+		Label("Start", "Start", new Vector3(0, 0, 10)).AddComponent<MenuActionLoadScene>().sceneName = Game;
+		Label("Difficulty", "Difficulty: 0", new Vector3(10, 0, 10)).AddComponent<MenuActionDifficulty>();
 	}
 
-	static GameObject Label(string text, Vector3 position) {
-		var label = Make(text, null, "MenuElement");
+	static GameObject Label(string name, string text, Vector3 position) {
+		var label = Make(name, null, "MenuElement");
 		label.transform.position = position;
 		label.AddComponent<BoxCollider>().size = new Vector3(4, 1, 0.2f);
 		label.AddComponent<TextMesh>().text = text;
