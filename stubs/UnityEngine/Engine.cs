@@ -25,9 +25,6 @@ namespace UnityEngine {
 
 		public static string sceneName { get; private set; }
 
-		// Exceptions that the scripts threw in the frame loop: logged and counted, and the game goes on.
-		public static int errors { get; private set; }
-
 		public static void Register(string name, Action build) {
 			scenes[name] = build;
 		}
@@ -172,7 +169,6 @@ namespace UnityEngine {
 			try {
 				Invoke(behaviour, methodName, args);
 			} catch (Exception e) {
-				errors++;
 				Console.Error.WriteLine(e.GetType().Name + " in " + behaviour.GetType().Name + "." + methodName + ": " + e.Message);
 			}
 		}
@@ -210,7 +206,7 @@ namespace UnityEngine {
 			foreach (KeyValuePair<Object, Object> pair in map) {
 				if (pair.Key is Component from && !(from is Transform)) {
 					for (Type t = from.GetType(); t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType) {
-						foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly).Where(f => !f.IsNotSerialized)) {
+						foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)) {
 							object value = field.GetValue(from);
 							Object target;
 							if (value is Object reference && map.TryGetValue(reference, out target)) {

@@ -82,7 +82,7 @@ namespace UnityEngine {
 			}
 		}
 
-		public bool activeInHierarchy {
+		internal bool activeInHierarchy {
 			get {
 				if (activeChecked != Engine.activeVersion) {
 					activeInScene = activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);

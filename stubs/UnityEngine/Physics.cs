@@ -104,8 +104,6 @@ namespace UnityEngine {
 
 	public struct RaycastHit {
 		public Collider collider;
-		public float distance;
-		public Vector3 point;
 	}
 
 	public struct LayerMask {
@@ -154,7 +152,7 @@ namespace UnityEngine {
 						float distance;
 						if (!box.Contains(origin) && box.Entry(origin, unit, out distance) && distance <= nearest) {
 							nearest = distance;
-							hitInfo = new RaycastHit { collider = collider, distance = distance, point = origin + unit * distance };
+							hitInfo = new RaycastHit { collider = collider };
 						}
 					}
 				}
