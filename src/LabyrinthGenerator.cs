@@ -17,7 +17,7 @@ public class LabyrinthGenerator : MonoBehaviour {
 	/// A new random maze: sizeY lines of sizeX characters, '#' wall and ' ' way, with two wall rows
 	/// and columns around. Rooms sit on every second character inside the border and a random
 	/// depth-first walk opens the wall between two rooms, so the way cells form one tree: every cell
-	/// is reachable and there is no loop.
+	/// is reachable and there is no loop. An even size leaves a third wall row or column.
 	/// </summary>
 	public virtual void run(int sizeX, int sizeY) {
 		char[,] spaces=new char[sizeX,sizeY];

@@ -264,9 +264,11 @@ public class GameTests {
 		float before = ai.findWayToFirstDistance(Play.Pacman.transform);
 		Engine.Wait(0.2f);
 		Assert.InRange(ai.findWayToFirstDistance(Play.Pacman.transform), before - 0.25f, before - 0.15f);
-		// Far away from the ghost, the pacman stays out of its reach while it decides anew.
+		// Far away from the ghost and from power, the pacman stays out of its reach while it decides anew.
 		Vector3 ghost = Play.Ghost.transform.position;
-		Play.Pacman.transform.position = GameObject.FindGameObjectsWithTag("WayPoint").OrderBy(w => Vector3.Distance(w.transform.position, ghost)).Last().transform.position;
+		var powerCells = GameObject.FindGameObjectsWithTag("PowerPellet").Select(p => Play.Cell(p.transform.position)).ToList();
+		Play.Pacman.transform.position = GameObject.FindGameObjectsWithTag("WayPoint").Where(w => !powerCells.Contains(Play.Cell(w.transform.position)))
+			.OrderBy(w => Vector3.Distance(w.transform.position, ghost)).Last().transform.position;
 		ai.ruleSet = new RuleSet();
 		ai.ruleSet.addRule(new RuleSet.Rule(1, new ConditionValues.Bool(ConditionValues.isPower, false)));
 		Play.Until(() => ai.strategy == 1, 15);
