@@ -32,17 +32,8 @@ namespace UnityEngine {
 			return ReferenceEquals(o, null) || o.destroyed;
 		}
 
-		public static Object Instantiate(Object original) {
-			GameObject go = Root(original);
-			return Engine.Copy(go, go.transform.position, go.transform.rotation);
-		}
-
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
-			return Engine.Copy(Root(original), position, rotation);
-		}
-
-		static GameObject Root(Object original) {
-			return original as GameObject ?? ((Component)original).gameObject;
+			return Engine.Copy(original as GameObject ?? ((Component)original).gameObject, position, rotation);
 		}
 
 		public static void Destroy(Object obj) {
