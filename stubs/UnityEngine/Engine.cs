@@ -92,15 +92,8 @@ namespace UnityEngine {
 			foreach (MonoBehaviour behaviour in Behaviours().Where(b => b.started).ToList()) {
 				Call(behaviour, "Update");
 			}
-			foreach (Object obj in destroyQueue.ToList()) {
-				if (obj is GameObject go) {
-					Remove(go);
-				} else if (obj is Component component && !component.destroyed) {
-					component.destroyed = true;
-					component.gameObject.components.Remove(component);
-					colliders.Remove(component as Collider);
-					version++;
-				}
+			foreach (GameObject go in destroyQueue.ToList()) {
+				Remove(go);
 			}
 			destroyQueue.Clear();
 			axes.Clear();
@@ -135,7 +128,7 @@ namespace UnityEngine {
 		}
 
 		internal static void Keep(Object obj) {
-			Root(obj as GameObject ?? ((Component)obj).gameObject).kept = true;
+			Root((GameObject)obj).kept = true;
 		}
 
 		internal static void Destroy(Object obj) {

@@ -33,7 +33,7 @@ namespace UnityEngine {
 		}
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
-			return Engine.Copy(original as GameObject ?? ((Component)original).gameObject, position, rotation);
+			return Engine.Copy((GameObject)original, position, rotation);
 		}
 
 		public static void Destroy(Object obj) {
@@ -152,14 +152,8 @@ namespace UnityEngine {
 			get { return gameObject.transform; }
 		}
 
-		public string tag {
-			get { return gameObject.tag; }
-			set { gameObject.tag = value; }
-		}
-
 		public override string name {
 			get { return gameObject.name; }
-			set { gameObject.name = value; }
 		}
 
 		public Component GetComponent(string type) {
@@ -172,10 +166,6 @@ namespace UnityEngine {
 
 		public T GetComponent<T>() where T : Component {
 			return gameObject.GetComponent<T>();
-		}
-
-		public void SendMessage(string methodName) {
-			gameObject.SendMessage(methodName);
 		}
 
 		public void SendMessage(string methodName, object value) {

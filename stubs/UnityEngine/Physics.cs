@@ -25,13 +25,11 @@ namespace UnityEngine {
 	}
 
 	public class BoxCollider : Collider {
-		public Vector3 center = Vector3.zero;
 		public Vector3 size = Vector3.one;
 
 		// Axis-aligned, scaled by the object's scale.
 		internal override Bounds Measure() {
-			Vector3 scale = transform.lossyScale;
-			return new Bounds(transform.position + Vector3.Scale(scale, center), Vector3.Scale(scale, size));
+			return new Bounds(transform.position, Vector3.Scale(transform.lossyScale, size));
 		}
 	}
 
