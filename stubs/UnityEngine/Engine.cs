@@ -15,7 +15,7 @@ namespace UnityEngine {
 		internal static readonly List<Collider> colliders = new List<Collider>();
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-		static readonly List<Object> destroyQueue = new List<Object>();
+		static readonly List<GameObject> destroyQueue = new List<GameObject>();
 		static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 		internal static string pendingLevel;
 
@@ -133,7 +133,7 @@ namespace UnityEngine {
 
 		internal static void Destroy(Object obj) {
 			if (!ReferenceEquals(obj, null)) {
-				destroyQueue.Add(obj);
+				destroyQueue.Add((GameObject)obj);
 			}
 		}
 
