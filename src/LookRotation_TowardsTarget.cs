@@ -86,6 +86,8 @@ public class LookRotation_TowardsTarget : MonoBehaviour
 		GameObject ghost = GameObject.Find("Ghost(Clone)");
 		GameObject[] powerPellets = GameObject.FindGameObjectsWithTag("PowerPellet");
 		
+		if(ghost == null) return false;
+		
 		// The start value is larger than any maze path. If no pellets remain, min stays at it and
 		// the result is "not close".
 		float min= 999999; //big number
@@ -459,8 +461,12 @@ public class LookRotation_TowardsTarget : MonoBehaviour
 	
 	virtual public void findRandomWP()
 	{//used when lost (close to final target)
-		UnityScript.Lang.Array AllAccessibleWPs = null;
+		UnityScript.Lang.Array AllAccessibleWPs = new UnityScript.Lang.Array();
 		addAllAccessibleWPs();
+		if(WpNorth!=null) AllAccessibleWPs.Push(WpNorth.gameObject);
+		if(WpEast!=null) AllAccessibleWPs.Push(WpEast.gameObject);
+		if(WpSouth!=null) AllAccessibleWPs.Push(WpSouth.gameObject);
+		if(WpWest!=null) AllAccessibleWPs.Push(WpWest.gameObject);
 		// Random.Range with ints excludes the upper bound, so Count itself is never drawn.
 		var a=Mathf.RoundToInt(UnityEngine.Random.Range(0, AllAccessibleWPs.Count));
 		target = AllAccessibleWPs[a] as GameObject;
@@ -664,9 +670,9 @@ public class LookRotation_TowardsTarget : MonoBehaviour
 	virtual public float findWayToDistance(Transform initialTarget, Transform target, int previousDirection, float distance)
 	{//used for next method
 		float distanceTemp=0;
-		// Compares a Transform from the waypoint lookup with this GameObject; the path length is
-		// 0.001, small but above 0, so callers that test distance > 0 still count it as found.
-		if(isInsideWaypointBounds(initialTarget.position) == this.gameObject) return 0.001f;
+		// The target inside this object's waypoint bounds gives a path length of 0.001, small but
+		// above 0, so callers that test distance > 0 still count it as found.
+		if(isInsideWaypointBounds(initialTarget.position) == this.transform) return 0.001f;
 		RaycastHit hit = new RaycastHit();
 		// The target is put on layer 13 for the four raycasts and set back to its old layer on
 		// every exit. An early return placed before the restore would leave it on layer 13.

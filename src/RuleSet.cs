@@ -169,19 +169,20 @@ public class RuleSet {
 		// returned.
 		RuleSet rs1 = parent1;
 		RuleSet rs2 = parent2;
+		int parent2Count = parent2.rules.Length;
 		for (var index = 0; index < parent1.rules.Length; index++)
 		{
 			p = UnityEngine.Random.Range(0, 2);
 			if (p == 1) {
-				if(index < parent2.rules.Length) {
+				if(index < parent2Count) {
 					RuleSet.Rule tmpRule = parent1.rules[index];
 					rs1.rules[index] = parent2.rules[index];
 					rs2.rules[index] = tmpRule;
 				} else {
 					rs2.addRule(parent1.rules[index]);
-					// Removing at index shifts later rules down while the loop index still
-					// advances, so the next rule is skipped.
+					// Removing at index shifts the next rule into it, so index is taken again.
 					rs1.removeRule(index);
+					index--;
 				}
 			}
 		}

@@ -168,12 +168,12 @@ public class TxtWriter : MonoBehaviour
 			}
 		} //end get points
 
-		//sorting (after insertion)
+		//sorting (after insertion), the highest average first
 		for (int i = 0; i < allAveragePoints.Length; i++)
 		{
 			for (int j = i; j < allAveragePoints.Length; j++)
 			{
-				if(allAveragePoints[i] > allAveragePoints[j])
+				if(allAveragePoints[i] < allAveragePoints[j])
 				{
 					float tempF = allAveragePoints[i];
 					allAveragePoints[i] = allAveragePoints[j];

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 [System.Serializable]
 public class Waypoint_SendMessage : MonoBehaviour
@@ -91,11 +92,14 @@ public class Waypoint_SendMessage : MonoBehaviour
     /// <summary>
     /// Depth-first search along the waypoint links. previousDirection is the side the call came
     /// from, so it is never walked straight back (0 blocks South, 1 blocks West, 2 blocks North, 3
-    /// blocks East). Only an immediate reversal is stopped, so a loop of links can keep recursing.
-    /// Any non-null result only signals success; it is not the next step.
+    /// blocks East). visited holds the waypoints this search has walked, so a loop of links is left
+    /// at the first waypoint it brings back. Any non-null result only signals success; it is not
+    /// the next step.
     /// </summary>
-    public virtual Transform findWayTo(Transform initialTarget, Transform target, int previousDirection)
+    public virtual Transform findWayTo(Transform initialTarget, Transform target, int previousDirection, HashSet<Transform> visited = null)
     {
+        if (visited == null) visited = new HashSet<Transform>();
+        if (!visited.Add(transform)) return null;
         if (transform == initialTarget)
         {
             return transform;
@@ -105,7 +109,7 @@ public class Waypoint_SendMessage : MonoBehaviour
             Transform storedValue = null;
             //check North
             if (previousDirection != 2 && WpNorth != null)
-                storedValue = (WpNorth.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayTo(initialTarget, WpNorth, 0);
+                storedValue = (WpNorth.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayTo(initialTarget, WpNorth, 0, visited);
             if (storedValue != null)
             {
                 return transform;
@@ -114,7 +118,7 @@ public class Waypoint_SendMessage : MonoBehaviour
             {
                 //check East
                 if (previousDirection != 3 && WpEast != null)
-                    storedValue = (WpEast.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayTo(initialTarget, WpEast, 1);
+                    storedValue = (WpEast.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayTo(initialTarget, WpEast, 1, visited);
                 if (storedValue != null)
                 {
                     return transform;
@@ -123,7 +127,7 @@ public class Waypoint_SendMessage : MonoBehaviour
                 {
                     //check South
                     if (previousDirection != 0 && WpSouth != null)
-                        storedValue = (WpSouth.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayTo(initialTarget, WpSouth, 2);
+                        storedValue = (WpSouth.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayTo(initialTarget, WpSouth, 2, visited);
                     if (storedValue != null)
                     {
                         return transform;
@@ -132,7 +136,7 @@ public class Waypoint_SendMessage : MonoBehaviour
                     {
                         //check West
                         if (previousDirection != 1 && WpWest != null)
-                            storedValue = (WpWest.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayTo(initialTarget, WpWest, 3);
+                            storedValue = (WpWest.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayTo(initialTarget, WpWest, 3, visited);
                         if (storedValue != null)
                         {
                             return transform;
@@ -157,6 +161,7 @@ public class Waypoint_SendMessage : MonoBehaviour
     /// </summary>
     public virtual Transform findWayToFirst(Transform target)
     {
+        HashSet<Transform> visited = new HashSet<Transform> { transform };
         if (transform == target)
         {
             return target;
@@ -166,7 +171,7 @@ public class Waypoint_SendMessage : MonoBehaviour
             Transform storedValue = null;
             //check North
             if (WpNorth != null)
-                storedValue = (WpNorth.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayTo(target, WpNorth, 0);
+                storedValue = (WpNorth.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayTo(target, WpNorth, 0, visited);
             if (storedValue != null)
             {
                 return storedValue;
@@ -175,7 +180,7 @@ public class Waypoint_SendMessage : MonoBehaviour
             {
                 //check East
                 if (WpEast != null)
-                    storedValue = (WpEast.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayTo(target, WpEast, 1);
+                    storedValue = (WpEast.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayTo(target, WpEast, 1, visited);
                 if (storedValue != null)
                 {
                     return storedValue;
@@ -184,7 +189,7 @@ public class Waypoint_SendMessage : MonoBehaviour
                 {
                     //check South
                     if (WpSouth != null)
-                        storedValue = (WpSouth.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayTo(target, WpSouth, 2);
+                        storedValue = (WpSouth.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayTo(target, WpSouth, 2, visited);
                     if (storedValue != null)
                     {
                         return storedValue;
@@ -193,7 +198,7 @@ public class Waypoint_SendMessage : MonoBehaviour
                     {
                         //check West
                         if (WpWest != null)
-                            storedValue = (WpWest.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayTo(target, WpWest, 3);
+                            storedValue = (WpWest.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayTo(target, WpWest, 3, visited);
 
                         return (storedValue != null) ? storedValue : null;
                     }
@@ -259,10 +264,12 @@ public class Waypoint_SendMessage : MonoBehaviour
     /// <summary>
     /// Recursive distance search. Returns the summed length of the waypoint links walked plus the
     /// last straight leg to the target; any value &lt;= 0 means no route was found along this
-    /// branch.
+    /// branch. A waypoint already in visited gives 0, so a loop of links ends there.
     /// </summary>
-    public virtual float findWayToDistance(Transform initialTarget, Transform target, int previousDirection, float distance)
+    public virtual float findWayToDistance(Transform initialTarget, Transform target, int previousDirection, float distance, HashSet<Transform> visited = null)
     {
+        if (visited == null) visited = new HashSet<Transform>();
+        if (!visited.Add(transform)) return 0;
         // When the target already sits inside this waypoint's bounds the result must still be > 0,
         // because callers treat 0 as "not found"; 0.001 keeps it positive while adding almost
         // nothing.
@@ -315,7 +322,7 @@ public class Waypoint_SendMessage : MonoBehaviour
                 initialTarget.gameObject.layer = layer;
                 //check North
                 if (previousDirection != 2 && WpNorth != null)
-                    distance = (WpNorth.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayToDistance(initialTarget, WpNorth, 0, distance);
+                    distance = (WpNorth.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayToDistance(initialTarget, WpNorth, 0, distance, visited);
                 // A neighbour's positive result is extended by the leg from this node to that
                 // neighbour, so the total grows by one link per level on the way back up. For
                 // example, 3 + 2 + 0.001 for two links of length 3 and 2 ending at the target's
@@ -324,17 +331,17 @@ public class Waypoint_SendMessage : MonoBehaviour
                 {
                     //check East
                     if (previousDirection != 3 && WpEast != null)
-                        distance = (WpEast.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayToDistance(initialTarget, WpEast, 1, distance);
+                        distance = (WpEast.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayToDistance(initialTarget, WpEast, 1, distance, visited);
                     if (distance <= 0 || WpEast == null)
                     {
                         //check South
                         if (previousDirection != 0 && WpSouth != null)
-                            distance = (WpSouth.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayToDistance(initialTarget, WpSouth, 2, distance);
+                            distance = (WpSouth.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayToDistance(initialTarget, WpSouth, 2, distance, visited);
                         if (distance <= 0 || WpSouth == null)
                         {
                             //check West
                             if (previousDirection != 1 && WpWest != null)
-                                distance = (WpWest.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayToDistance(initialTarget, WpWest, 3, distance);
+                                distance = (WpWest.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayToDistance(initialTarget, WpWest, 3, distance, visited);
 
                             // Once all four directions fail, 0 is returned, and the caller reads
                             // that as no route.
@@ -363,6 +370,7 @@ public class Waypoint_SendMessage : MonoBehaviour
     public virtual bool findWayToFirstObjNotOnPath(Transform target, Transform obj)
     {
         int found = 0;
+        HashSet<Transform> visited = new HashSet<Transform> { transform };
         
         // obj inside this very waypoint blocks every route out of it, so this check has to come
         // before the check for the target.
@@ -419,7 +427,7 @@ public class Waypoint_SendMessage : MonoBehaviour
                 // Recursion goes to the neighbour only when nothing was found on the link leading
                 // to it.
                 if (found == 0)
-                    found = (WpNorth.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayObjNotOnPath(target, 0, found, obj);
+                    found = (WpNorth.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayObjNotOnPath(target, 0, found, obj, visited);
             }
             // found is reset before each new direction, so a 2 (obj) on one branch only rules out
             // that branch. Only a 1 stops the search early.
@@ -453,7 +461,7 @@ public class Waypoint_SendMessage : MonoBehaviour
                     }
 
                     if (found == 0)
-                        found = (WpEast.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayObjNotOnPath(target, 1, found, obj);
+                        found = (WpEast.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayObjNotOnPath(target, 1, found, obj, visited);
                 }
                 if (found != 1)
                 {
@@ -485,7 +493,7 @@ public class Waypoint_SendMessage : MonoBehaviour
                         }
 
                         if (found == 0)
-                            found = (WpSouth.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayObjNotOnPath(target, 2, found, obj);
+                            found = (WpSouth.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayObjNotOnPath(target, 2, found, obj, visited);
                     }
                     if (found != 1)
                     {
@@ -517,7 +525,7 @@ public class Waypoint_SendMessage : MonoBehaviour
                             }
 
                             if (found == 0)
-                                found = (WpWest.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayObjNotOnPath(target, 3, found, obj);
+                                found = (WpWest.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayObjNotOnPath(target, 3, found, obj, visited);
                         }
 
                         return (found == 1) ? true : (found == 2) ? false : false;
@@ -536,10 +544,12 @@ public class Waypoint_SendMessage : MonoBehaviour
 
     /// <summary>
     /// Recursive step for findWayToFirstObjNotOnPath that returns a found code (0, 1 or 2) rather
-    /// than a bool. previousDirection blocks the way back in the same way as in findWayTo.
+    /// than a bool. previousDirection and visited block the way back in the same way as in findWayTo.
     /// </summary>
-    public virtual int findWayObjNotOnPath (Transform initialTarget, int previousDirection, int found, Transform obj)
+    public virtual int findWayObjNotOnPath (Transform initialTarget, int previousDirection, int found, Transform obj, HashSet<Transform> visited = null)
     {
+        if (visited == null) visited = new HashSet<Transform>();
+        if (!visited.Add(transform)) return 0;
         // A waypoint holding obj ends this branch as blocked before the target is even checked,
         // matching the entry method's order.
         if(LookRotation_TowardsTarget.isInsideWaypointBounds(obj.transform.position) != null
@@ -582,7 +592,7 @@ public class Waypoint_SendMessage : MonoBehaviour
 
 
                     if (found == 0)
-                        found = (WpNorth.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayObjNotOnPath(initialTarget, 0, found, obj);
+                        found = (WpNorth.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayObjNotOnPath(initialTarget, 0, found, obj, visited);
                 }
             // A 1 from North ends the search at once; otherwise East is tried from a reset state,
             // and the same applies to South and West below.
@@ -617,7 +627,7 @@ public class Waypoint_SendMessage : MonoBehaviour
 
 
                     if (found == 0)
-                        found = (WpEast.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayObjNotOnPath(initialTarget, 1, found, obj);
+                        found = (WpEast.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayObjNotOnPath(initialTarget, 1, found, obj, visited);
                 }
                 if (found != 1)
                 {
@@ -651,7 +661,7 @@ public class Waypoint_SendMessage : MonoBehaviour
 
 
                         if (found == 0)
-                            found = (WpSouth.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayObjNotOnPath(initialTarget, 2, found, obj);
+                            found = (WpSouth.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayObjNotOnPath(initialTarget, 2, found, obj, visited);
                     }
                     if (found != 1)
                     {
@@ -684,7 +694,7 @@ public class Waypoint_SendMessage : MonoBehaviour
 
 
                             if (found == 0)
-                                found = (WpWest.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayObjNotOnPath(initialTarget, 3, found, obj);
+                                found = (WpWest.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayObjNotOnPath(initialTarget, 3, found, obj, visited);
                         }
 
                         // This resolves to the West result as it stands: 1, 0, 2, or 0 for any
@@ -763,10 +773,13 @@ public class Waypoint_SendMessage : MonoBehaviour
     /// <summary>
     /// Follows a neighbour only when the ray along that link, filtered by characterLayermask, hits
     /// something not tagged "Ghost" or "Player". A miss or a character in the way leaves that
-    /// direction unexplored. Returns true once this node is the goal waypoint.
+    /// direction unexplored, as does a waypoint already in visited. Returns true once this node is
+    /// the goal waypoint.
     /// </summary>
-    public virtual bool findWayNoCharacterOnPath(Transform initialTarget, Transform target, int previousDirection, bool found)
+    public virtual bool findWayNoCharacterOnPath(Transform initialTarget, Transform target, int previousDirection, bool found, HashSet<Transform> visited = null)
     {
+        if (visited == null) visited = new HashSet<Transform>();
+        if (!visited.Add(transform)) return false;
         bool characterFound = true;
         RaycastHit hit = new RaycastHit();
 
@@ -779,7 +792,7 @@ public class Waypoint_SendMessage : MonoBehaviour
             if (Physics.Raycast(transform.position, Vector3.forward, out hit, float.PositiveInfinity, characterLayermask)
                 && previousDirection != 2 && WpNorth != null
                 && hit.collider.gameObject.tag != "Ghost" && hit.collider.gameObject.tag != "Player")
-                found = (WpNorth.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayNoCharacterOnPath(initialTarget, WpNorth, 0, found);
+                found = (WpNorth.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayNoCharacterOnPath(initialTarget, WpNorth, 0, found, visited);
             // characterFound is always true, so this just tests whether found is true.
             if (found == characterFound)
             {
@@ -791,7 +804,7 @@ public class Waypoint_SendMessage : MonoBehaviour
                 if (Physics.Raycast(transform.position, Vector3.right, out hit, float.PositiveInfinity, characterLayermask)
                     && previousDirection != 3 && WpEast != null
                     && hit.collider.gameObject.tag != "Ghost" && hit.collider.gameObject.tag != "Player")
-                    found = (WpEast.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayNoCharacterOnPath(initialTarget, WpEast, 1, found);
+                    found = (WpEast.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayNoCharacterOnPath(initialTarget, WpEast, 1, found, visited);
                 if (found == characterFound)
                 {
                     return found;
@@ -802,7 +815,7 @@ public class Waypoint_SendMessage : MonoBehaviour
                     if (Physics.Raycast(transform.position, Vector3.back, out hit, float.PositiveInfinity, characterLayermask)
                     && previousDirection != 0 && WpSouth != null
                     && hit.collider.gameObject.tag != "Ghost" && hit.collider.gameObject.tag != "Player")
-                        found = (WpSouth.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayNoCharacterOnPath(initialTarget, WpSouth, 2, found);
+                        found = (WpSouth.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayNoCharacterOnPath(initialTarget, WpSouth, 2, found, visited);
                     if (found == characterFound)
                     {
                         return found;
@@ -813,7 +826,7 @@ public class Waypoint_SendMessage : MonoBehaviour
                         if (Physics.Raycast(transform.position, Vector3.left, out hit, float.PositiveInfinity, characterLayermask)
                         && previousDirection != 1 && WpWest != null
                         && hit.collider.gameObject.tag != "Ghost" && hit.collider.gameObject.tag != "Player")
-                            found = (WpWest.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayNoCharacterOnPath(initialTarget, WpWest, 3, found);
+                            found = (WpWest.gameObject.GetComponent("Waypoint_SendMessage") as Waypoint_SendMessage).findWayNoCharacterOnPath(initialTarget, WpWest, 3, found, visited);
 
                         // If no direction succeeds, the incoming found value is returned
                         // unchanged.

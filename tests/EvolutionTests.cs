@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Xunit;
 
@@ -22,7 +23,16 @@ public class EvolutionTests {
 			}
 			Assert.Equal("Gen0", TxtWriter.getLastGen());
 			Assert.Equal(225, TxtWriter.averagePointsOfIndividuum(2));
-			TxtWriter.writeResults(0);
+			TextWriter before = Console.Out;
+			var output = new StringWriter();
+			Console.SetOut(output);
+			try {
+				TxtWriter.writeResults(0);
+			} finally {
+				Console.SetOut(before);
+			}
+			// The parents are the rule sets with the highest averages.
+			Assert.Contains("best avrg: 325", output.ToString());
 			Assert.Equal("Gen1", TxtWriter.getLastGen());
 			Assert.Equal(4, TxtWriter.totalIndividuumCount());
 			Assert.Equal(new[] { "RuleSet0.txt" }, File.ReadAllLines("Gen1/Results.txt"));

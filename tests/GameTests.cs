@@ -251,6 +251,8 @@ public class GameTests {
 		Play.Minimap("Time").GetComponent<TimeDisplay>().timeLeft = 100;
 		Assert.True(powered.isMet());
 		Assert.False(early.isMet());
+		Play.NoGhost();
+		Assert.False(new ConditionValues.Bool(ConditionValues.normalizedDistFromTarget, true).isMet());
 	}
 
 	[Fact]
@@ -277,6 +279,8 @@ public class GameTests {
 		Play.Pacman.SendMessage("powerPellet");
 		Play.Until(() => ai.strategy == -1, 15);
 		Assert.Same(Play.Pacman, ai.finalTarget);
+		ai.findRandomWP();
+		Assert.Contains(ai.target.transform, new[] { ai.WpNorth, ai.WpEast, ai.WpSouth, ai.WpWest });
 	}
 
 	[Fact]

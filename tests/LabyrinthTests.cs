@@ -78,6 +78,7 @@ public class LabyrinthTests {
 		go.AddComponent<BoxCollider>().isTrigger = true;
 		var links = go.AddComponent<Waypoint_SendMessage>();
 		links.myLayerMask = (1 << 8) | (1 << 9) | (1 << 13);
+		links.characterLayermask = 1 << 9;
 		return links;
 	}
 
@@ -94,5 +95,28 @@ public class LabyrinthTests {
 		Assert.Null(here.WpNorth);
 		Assert.Null(here.WpSouth);
 		Assert.Null(here.WpWest);
+	}
+
+	[Fact]
+	public void TheWaypointSearchesLeaveALoopOfLinks() {
+		Play.Scene(Play.Empty);
+		var wayPoints = new GameObject("WayPoints").transform;
+		wayPoints.parent = new GameObject("LabyrinthBuilder").transform;
+		// A loop A B C D, and F south of A: every search goes round the loop before it looks south.
+		Waypoint_SendMessage a = WayPoint(0, 0), b = WayPoint(3, 0), c = WayPoint(3, 3), d = WayPoint(0, 3), f = WayPoint(0, -3);
+		foreach (var wayPoint in new[] { a, b, c, d, f }) {
+			wayPoint.transform.parent = wayPoints;
+		}
+		foreach (var wayPoint in new[] { a, b, c, d, f }) {
+			wayPoint.addAllWPs(5);
+		}
+		Transform nowhere = new GameObject("Nowhere").transform;
+		nowhere.position = new Vector3(10, 0, 10);
+		Assert.Same(f.transform, a.findWayToFirst(f.transform));
+		Assert.Null(a.findWayToFirst(nowhere));
+		Assert.Equal(3, a.findWayToFirstDistance(f.transform));
+		Assert.Equal(0, a.findWayToFirstDistance(nowhere));
+		Assert.True(a.findWayToFirstObjNotOnPath(f.transform, nowhere));
+		Assert.True(a.findWayToFirstNoCharacterOnPath(f.transform));
 	}
 }
