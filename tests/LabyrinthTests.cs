@@ -106,8 +106,6 @@ public class LabyrinthTests {
 		Waypoint_SendMessage a = WayPoint(0, 0), b = WayPoint(3, 0), c = WayPoint(3, 3), d = WayPoint(0, 3), f = WayPoint(0, -3);
 		foreach (var wayPoint in new[] { a, b, c, d, f }) {
 			wayPoint.transform.parent = wayPoints;
-		}
-		foreach (var wayPoint in new[] { a, b, c, d, f }) {
 			wayPoint.addAllWPs(5);
 		}
 		Transform nowhere = new GameObject("Nowhere").transform;
